@@ -103,8 +103,9 @@ namespace BeltaRo.Widgets
             DependencyProperty.Register("HasSeconds", typeof(bool), typeof(Clock), new PropertyMetadata(HAS_SECONDS_DEFAULT, new PropertyChangedCallback(OnHasSecondsChanged)));
 
         /// <summary>
-        /// Changing TimeFormat raises PropertyChanged for "TimeFormat" only; the digit properties
-        /// pick up the new format on the next timer tick, up to a second later.
+        /// Changing TimeFormat raises PropertyChanged for "TimeFormat" and
+        /// "AntePostMeridiemVisibility"; the digit properties pick up the new format on the next
+        /// timer tick, up to a second later.
         /// </summary>
         public static readonly DependencyProperty TimeFormatProperty =
             DependencyProperty.Register("TimeFormat", typeof(ClockTimeFormat), typeof(Clock), new PropertyMetadata(TIME_FORMAT_DEFAULT, new PropertyChangedCallback(OnTimeFormatChanged)));
@@ -202,19 +203,19 @@ namespace BeltaRo.Widgets
         }
 
         /// <summary>
-        /// Raises "SecondsVisibility", a name the template binds to; no such property is declared
-        /// in this class.
+        /// Raises "HasSeconds", the name the template binds to.
         /// </summary>
         private static void OnHasSecondsChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
         {
             Clock clock = (Clock)dependencyObject;
-            clock.OnPropertyChanged("SecondsVisibility");
+            clock.OnPropertyChanged("HasSeconds");
         }
 
         private static void OnTimeFormatChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
         {
             Clock clock = (Clock)dependencyObject;
             clock.OnPropertyChanged("TimeFormat");
+            clock.OnPropertyChanged("AntePostMeridiemVisibility");
         }
 
         /// <summary>
@@ -343,8 +344,7 @@ namespace BeltaRo.Widgets
         /// </summary>
         public Visibility AntePostMeridiemVisibility
         {
-            // Not raised by the timer, so it only updates when bindings re-read it, not when
-            // TimeFormat changes.
+            // Not raised by the timer, only when TimeFormat changes.
             get
             {
                 if (Show12HoursFormat())

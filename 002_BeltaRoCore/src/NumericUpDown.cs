@@ -341,6 +341,12 @@ namespace BeltaRo.Core
                 }
                 Items.Add(item);
             }
+
+            // The index of Value depends on Minimum and Increment, so the selection is worked out
+            // again for the new items.
+            BindingExpression selection = BindingOperations.GetBindingExpression(this, SelectedIndexProperty);
+            if (selection != null)
+                selection.UpdateTarget();
         }
                 
         /// <summary>
