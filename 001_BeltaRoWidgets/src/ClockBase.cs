@@ -158,11 +158,6 @@ namespace BeltaRo.Widgets
             // removed clock stops ticking.
             this.Loaded += new RoutedEventHandler(Clock_Loaded);
             this.Unloaded += new RoutedEventHandler(Clock_Unloaded);
-
-            // The template binds to the clock's own CLR properties (HoursHigh, AmPmIndex and so
-            // on), so the control is its own data context; an external DataContext set on it would
-            // be replaced.
-            this.DataContext = this;
         }
 
         /// <summary>

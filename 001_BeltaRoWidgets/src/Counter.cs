@@ -121,10 +121,6 @@ namespace BeltaRo.Widgets
             // Must match DEFAULT_DIGITS, because OnDigitsChanged does not run for a default value;
             // 4 digits give a limit of 10000.
             valueLimit = (int)Math.Pow(10, DEFAULT_DIGITS);
-
-            // The template binds to the per-digit properties on the counter itself, so it is its
-            // own data context.
-            this.DataContext = this;
         }
 
         /// <summary>

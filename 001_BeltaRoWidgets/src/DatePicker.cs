@@ -194,8 +194,6 @@ namespace BeltaRo.Widgets
             this.GotFocus += new RoutedEventHandler(DatePicker_GotFocus);
             this.LostFocus += new RoutedEventHandler(DatePicker_LostFocus);
 
-            this.DataContext = this;
-
             // The default SelectedDate does not raise OnSelectedDateChanged, so the spinner fields
             // are filled here.
             SetModelValues();

@@ -31,9 +31,6 @@ namespace BeltaRo.Widgets
             timer.Tick += new EventHandler(timer_Tick);
 
             this.Unloaded += new RoutedEventHandler(StopWatch_Unloaded);
-
-            // Template bindings read the digit properties from the control itself.
-            DataContext = this;
         }
 
         public void Start()

@@ -121,8 +121,8 @@ namespace BeltaRo.Core
             foreach (Object obj in Items)
             {
                 // Matching is case-sensitive, so a letter key finds only items whose text begins
-                // with the upper-case letter.
-                if (obj.ToString().Substring(0, 1) == keyString.ToUpper())
+                // with the upper-case letter; an item with empty text matches no key.
+                if (obj.ToString().StartsWith(keyString.ToUpper(), StringComparison.Ordinal))
                     return Items.IndexOf(obj);
             }
             return -1;
