@@ -108,10 +108,8 @@ namespace BeltaRo.Core
             // item to point to.
             FillItems();
 
-            Binding b = new Binding("ValueProperty");
+            Binding b = new Binding("Value");
             b.Source = this;
-            // This path replaces the one given to the Binding constructor.
-            b.Path = new PropertyPath("Value");
             b.Mode = BindingMode.TwoWay;
             b.Converter = new ValueToSelectedIndexConverter();
             // The converter reads Minimum and the increment from the control itself.
@@ -359,8 +357,7 @@ namespace BeltaRo.Core
         {
             // This runs for every change to Minimum, Maximum or ShowZeroAsBlank, including changes
             // made from XAML or a binding that skip the CLR setters.
-            NumericUpDown ctl = ((NumericUpDown)dependencyObject);
-            ctl.FillItems();
+            ((NumericUpDown)dependencyObject).FillItems();
         }
 
         
@@ -372,10 +369,9 @@ namespace BeltaRo.Core
         private static void OnValueChanged(DependencyObject dependencyObject,
             DependencyPropertyChangedEventArgs e)
         {
-            NumericUpDown ctl = ((NumericUpDown)dependencyObject);
             // This fires for every change to Value, including changes made by clamping and by item
             // selection through the binding.
-            ctl.OnValueChanged();
+            ((NumericUpDown)dependencyObject).OnValueChanged();
         }
 
 
@@ -394,8 +390,7 @@ namespace BeltaRo.Core
                 {
                     // Parsing as en-US means a value such as "0.5" in XAML reads the same under
                     // any culture.
-                    decimal retValue = decimal.Parse((string)value, new CultureInfo("en-US"));
-                    return retValue;
+                    return decimal.Parse((string)value, new CultureInfo("en-US"));
                 }
                 // Only strings can be converted; any other input type raises an exception.
                 throw new InvalidCastException("Invalid value type");
@@ -429,12 +424,10 @@ namespace BeltaRo.Core
                 CultureInfo culture)
             {
                 NumericUpDown ctl = (NumericUpDown)parameter;
-                decimal thumbPosition = (decimal)value;
                 // The index is the number of steps from Minimum, truncated toward zero. For
                 // example, Minimum 0.5, Increment 0.25 and Value 1.0 give (1.0 - 0.5) / 0.25 = 2,
                 // so the third item is selected.
-                int selectedIndexValue = (int)((thumbPosition - ctl.Minimum) / ctl.increment);
-                return selectedIndexValue;
+                return (int)(((decimal)value - ctl.Minimum) / ctl.increment);
             }
 
             /// <summary>
