@@ -44,13 +44,13 @@ namespace BeltaRo.Widgets
         /// Identifies the YearVisibility dependency property.
         /// </summary>
         public static readonly DependencyProperty YearVisibilityProperty =
-            DependencyProperty.Register("YearVisibility", typeof(Visibility), typeof(DatePicker), new PropertyMetadata(Visibility.Visible));
+            DependencyProperty.Register("YearVisibility", typeof(Visibility), typeof(DatePicker), new PropertyMetadata(DEFAULT_YEAR_VISIBILITY));
 
         /// <summary>
         /// Identifies the JogDialVisibility dependency property.
         /// </summary>
         public static readonly DependencyProperty JogDialVisibilityProperty =
-            DependencyProperty.Register("JogDialVisibility", typeof(Visibility), typeof(DatePicker), new PropertyMetadata(Visibility.Visible));
+            DependencyProperty.Register("JogDialVisibility", typeof(Visibility), typeof(DatePicker), new PropertyMetadata(DEFAULT_JOGDIAL_VISIBILITY));
 
         /// <summary>
         /// Occurs when a property value changes.
@@ -299,7 +299,7 @@ namespace BeltaRo.Widgets
         {
             // Reading this while SelectedDate is null throws InvalidOperationException; it is
             // raised only when the date is non-null.
-            get { return (int)(SelectedDate.Value.DayOfWeek); }
+            get { return (int)SelectedDate.Value.DayOfWeek; }
         }
 
         /// <summary>
@@ -368,10 +368,9 @@ namespace BeltaRo.Widgets
         {
             if (SelectedDate != null)
             {
-                // Splits the day into tens and units by dividing by DEFAULT_YEAR_RANGE, whose
-                // value is 10; example: day 27 gives 2 and 7.
-                dayHigh = SelectedDate.Value.Day / DEFAULT_YEAR_RANGE;
-                dayLow = SelectedDate.Value.Day % DEFAULT_YEAR_RANGE;
+                // Splits the day into tens and units; example: day 27 gives 2 and 7.
+                dayHigh = SelectedDate.Value.Day / 10;
+                dayLow = SelectedDate.Value.Day % 10;
                 monthNameIndex = SelectedDate.Value.Month - 1;
                 year = SelectedDate.Value.Year;
             }
@@ -391,7 +390,7 @@ namespace BeltaRo.Widgets
             {
                 // Example: year 2020, index 1, digits 2 and 9 give 29 February 2020; with 2021 the
                 // constructor throws and the date becomes null.
-                SelectedDate = new DateTime(year, monthNameIndex + 1, dayHigh * DEFAULT_YEAR_RANGE + dayLow);
+                SelectedDate = new DateTime(year, monthNameIndex + 1, dayHigh * 10 + dayLow);
             }
             catch(ArgumentOutOfRangeException)
             {
