@@ -28,7 +28,7 @@ namespace BeltaRo.Widgets.Converter
 
             // Equivalent to boolValue XOR invert: true without Invert, or false with Invert, gives
             // Visible; otherwise Collapsed, never Hidden.
-            if (boolValue && !invert || !boolValue && invert != false)
+            if (boolValue && !invert || !boolValue && invert)
                 return Visibility.Visible;
             else
                 return Visibility.Collapsed;
