@@ -76,7 +76,7 @@ namespace BeltaRo.Widgets
             ClockBase clock = o as ClockBase;
             if (clock != null)
             {
-                if (clock.Pulse == true)
+                if (clock.Pulse)
                     VisualStateManager.GoToState(clock, "Pulsing", true);
                 else
                     VisualStateManager.GoToState(clock, "NonPulsing", true);

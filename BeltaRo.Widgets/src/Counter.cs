@@ -188,8 +188,7 @@ namespace BeltaRo.Widgets
         {
             // Digit n counts from the right: (Value / 10^n) % 10. Example: Value 4721, digit 2
             // gives 47.21 % 10 truncated to 7.
-            int value = (int)((Value / Math.Pow(10, digit)) % 10);
-            return value;
+            return (int)((Value / Math.Pow(10, digit)) % 10);
         }
 
         /// <summary>

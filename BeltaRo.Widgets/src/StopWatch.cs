@@ -20,11 +20,8 @@ namespace BeltaRo.Widgets
 
         #region Constructor and Methods. 
         public StopWatch()
-            : base()
         {
             DefaultStyleKey = typeof(StopWatch);
-
-            counter = 0;
 
             // One tick per second, so counter holds elapsed whole seconds.
             timer.Interval = new TimeSpan(0, 0, 1);
@@ -140,8 +137,8 @@ namespace BeltaRo.Widgets
 
         #region Properties
 
-        public int HoursHighMaximum { get { return (9); } }
-        public bool HoursHighShowZeroAsBlank { get { return (false); } }
+        public int HoursHighMaximum { get { return 9; } }
+        public bool HoursHighShowZeroAsBlank { get { return false; } }
         /// <summary>
         /// Hours are taken from total seconds, e.g. 45296 s gives HoursHigh 1 and HoursLow 2; past
         /// 99 hours the digits wrap because of the modulo.
@@ -152,17 +149,17 @@ namespace BeltaRo.Widgets
         /// 600 seconds is ten minutes, so 45296 s gives MinutesHigh (75 % 6) = 3 and MinutesLow
         /// (754 % 10) = 4.
         /// </summary>
-        public int MinutesHigh { get { return ((counter / 600) % 6); } }
-        public int MinutesLow { get { return ((counter / 60) % 10); } }
+        public int MinutesHigh { get { return (counter / 600) % 6; } }
+        public int MinutesLow { get { return (counter / 60) % 10; } }
         /// <summary>
         /// Tens of seconds run 0 to 5, so 45296 s shows 5 here and 6 in SecondsLow.
         /// </summary>
-        public int SecondsHigh { get { return ((counter / 10) % 6); } }
-        public int SecondsLow { get { return (counter % 10); } }
-        public int AmPmIndex { get { return (0); } }
-        public Visibility AntePostMeridiemVisibility { get { return (Visibility.Collapsed); } }
+        public int SecondsHigh { get { return (counter / 10) % 6; } }
+        public int SecondsLow { get { return counter % 10; } }
+        public int AmPmIndex { get { return 0; } }
+        public Visibility AntePostMeridiemVisibility { get { return Visibility.Collapsed; } }
         public Boolean IsRunning { get { return timer.IsEnabled; } }
-        public Boolean HasSeconds { get { return (true); } }
+        public Boolean HasSeconds { get { return true; } }
 
         #endregion
     }
